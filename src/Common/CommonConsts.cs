@@ -1,4 +1,4 @@
-namespace Common
+namespace DispenseAlpacaWindowsService.Common
 {
     public static class CommonConsts
     {

@@ -121,7 +121,7 @@ namespace DispenseAlpacaWindowsService.Helper
                     web.Headers[HttpRequestHeader.ContentType] = "application/json";
 
                     var requestBody = JsonConvert.SerializeObject(new { ids = new List<string> { alpacaJob.Id } });
-                    var url = $"{webApiConfig.URL}/{"/api/packjobs/alpaca-file"}";
+                    var url = $"{webApiConfig.URL}/{"api/packjobs/alpaca-file"}";
 
                     byte[] responseBytes = web.UploadData(url, "POST", Encoding.UTF8.GetBytes(requestBody));
 
@@ -310,7 +310,7 @@ namespace DispenseAlpacaWindowsService.Helper
                     client.Headers.Add("Authorization", token.token);
                 }
                 client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                var url = $"{webApiConfig.URL}/{"/api/file-transfer/list"}";
+                var url = $"{webApiConfig.URL}/{"api/file-transfer/list"}";
                 var data = JsonConvert.SerializeObject(
                     new FileTransferGetManyRequest
                     {

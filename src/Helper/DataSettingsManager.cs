@@ -6,24 +6,24 @@ namespace DispenseAlpacaWindowsService.Helper
     {
         public static string UATApiURL
         {
-            get { return ConfigurationManager.AppSettings["ApiURL"]; }
+            get { return System.Configuration.ConfigurationManager.AppSettings["ApiURL"]; }
         }
 
         public static string UserNameUAT
         {
-            get { return ConfigurationManager.AppSettings["UserName"]; }
+            get { return System.Configuration.ConfigurationManager.AppSettings["UserName"]; }
         }
 
         public static string PassWordUAT
         {
-            get { return ConfigurationManager.AppSettings["PassWord"]; }
+            get { return System.Configuration.ConfigurationManager.AppSettings["PassWord"]; }
         }
 
         public static string Client_Id
         {
             get
             {
-                return ConfigurationManager.AppSettings["Client_Id"];
+                return System.Configuration.ConfigurationManager.AppSettings["Client_Id"];
             }
         }
 
@@ -31,7 +31,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["Client_Secret"];
+                return System.Configuration.ConfigurationManager.AppSettings["Client_Secret"];
             }
         }
 
@@ -39,14 +39,14 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["Upload_Interval"];
+                return System.Configuration.ConfigurationManager.AppSettings["Upload_Interval"];
             }
         }
         public static string Upload_IntervalSyncDispense
         {
             get
             {
-                return ConfigurationManager.AppSettings["Upload_IntervalSyncDispense"];
+                return System.Configuration.ConfigurationManager.AppSettings["Upload_IntervalSyncDispense"];
             }
         }
 
@@ -54,7 +54,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["AWSHostLink"];
+                return System.Configuration.ConfigurationManager.AppSettings["AWSHostLink"];
             }
         }
 
@@ -62,7 +62,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["AWSAccessKey"];
+                return System.Configuration.ConfigurationManager.AppSettings["AWSAccessKey"];
             }
         }
 
@@ -70,7 +70,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["AWSSecretKey"];
+                return System.Configuration.ConfigurationManager.AppSettings["AWSSecretKey"];
             }
         }
 
@@ -78,7 +78,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["AWSSQSOwnerAccountId"];
+                return System.Configuration.ConfigurationManager.AppSettings["AWSSQSOwnerAccountId"];
             }
         }
 
@@ -86,7 +86,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["AWSSQSQueue"];
+                return System.Configuration.ConfigurationManager.AppSettings["AWSSQSQueue"];
             }
         }
 
@@ -94,7 +94,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTURL"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTURL"];
             }
         }
 
@@ -102,7 +102,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTFredAccessKey"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTFredAccessKey"];
             }
         }
 
@@ -110,7 +110,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTAccessKey"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTAccessKey"];
             }
         }
 
@@ -118,7 +118,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTSubscriptionKey"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTSubscriptionKey"];
             }
         }
 
@@ -126,7 +126,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTSyncInterval"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTSyncInterval"];
             }
         }
 
@@ -134,7 +134,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTIsSyncPatient"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTIsSyncPatient"];
             }
         }
 
@@ -142,7 +142,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTIsSyncDrug"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTIsSyncDrug"];
             }
         }
 
@@ -150,7 +150,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTIsSyncDoctor"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTIsSyncDoctor"];
             }
         }
 
@@ -158,7 +158,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTUseFromDate"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTUseFromDate"];
             }
         }
 
@@ -166,7 +166,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTUseToDate"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTUseToDate"];
             }
         }
 
@@ -174,7 +174,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTSpecificFac"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTSpecificFac"];
             }
         }
 
@@ -182,7 +182,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTSpecificPat"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTSpecificPat"];
             }
         }
 
@@ -190,7 +190,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTEnableUpload"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTEnableUpload"];
             }
         }
 
@@ -198,7 +198,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTFromDate"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTFromDate"];
             }
         }
 
@@ -206,7 +206,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["FredNXTToDate"];
+                return System.Configuration.ConfigurationManager.AppSettings["FredNXTToDate"];
             }
         }
 
@@ -214,7 +214,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["AlpacaBlistersOriginalFolder"];
+                return System.Configuration.ConfigurationManager.AppSettings["AlpacaBlistersOriginalFolder"];
             }
         }
 
@@ -222,14 +222,14 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["CheckFileTransferInterval"];
+                return System.Configuration.ConfigurationManager.AppSettings["CheckFileTransferInterval"];
             }
         }
         public static string UpdateSyncStatusInterval
         {
             get
             {
-                return ConfigurationManager.AppSettings["UpdateSyncStatusInterval"];
+                return System.Configuration.ConfigurationManager.AppSettings["UpdateSyncStatusInterval"];
             }
         }
 
@@ -237,7 +237,7 @@ namespace DispenseAlpacaWindowsService.Helper
         {
             get
             {
-                return ConfigurationManager.AppSettings["Build_Version"];
+                return System.Configuration.ConfigurationManager.AppSettings["Build_Version"];
             }
         }
     }

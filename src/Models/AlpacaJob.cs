@@ -1,5 +1,4 @@
 using System;
-using DispenseAlpacaWindowsService.DataService;
 
 namespace DispenseAlpacaWindowsService.Models
 {

@@ -1,4 +1,3 @@
-using DispenseAlpacaWindowsService.DataService;
 using System.Collections.Generic;
 
 namespace DispenseAlpacaWindowsService.Models

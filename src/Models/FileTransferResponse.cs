@@ -1,4 +1,3 @@
-using DispenseAlpacaWindowsService.DataService;
 using System;
 
 namespace DispenseAlpacaWindowsService.Models
