@@ -59,13 +59,13 @@ class Handler(BaseHTTPRequestHandler):
         return False
 
     def do_GET(self):
-        if self.path.strip("/") != "sqs/api/pharconfigsqs":
+        if self.path[1:] != "sqs/api/pharconfigsqs":
             return self.reply(404, {"error": "not found"})
         if self.signed_in():
             self.reply(200, load("pharmacy-config.json"))
 
     def do_POST(self):
-        path = self.path.strip("/")
+        path = self.path[1:]
         if path == "api/token":
             form = self.form()
             if form.get("username") != account["username"] or form.get("password") != account["password"]:
@@ -96,7 +96,7 @@ class Handler(BaseHTTPRequestHandler):
         self.reply(404, {"error": "not found"})
 
     def do_PUT(self):
-        path = self.path.strip("/")
+        path = self.path[1:]
         if not path.startswith("api/file-transfer/"):
             return self.reply(404, {"error": "not found"})
         if not self.signed_in():
