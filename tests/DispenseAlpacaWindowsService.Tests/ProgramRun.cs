@@ -17,6 +17,8 @@ namespace DispenseAlpacaWindowsService.Tests
     /// </summary>
     public sealed class ProgramRun : IDisposable
     {
+        // The test assembly's build folder, bin/<configuration>/net48; declared before Root, which uses it.
+        private static readonly DirectoryInfo Output = new DirectoryInfo(Path.GetDirectoryName(new Uri(typeof(ProgramRun).Assembly.CodeBase).LocalPath));
         public static readonly string Root = FindRoot();
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "alpaca-test-" + Guid.NewGuid().ToString("N"));
         private readonly Process process;
@@ -24,9 +26,8 @@ namespace DispenseAlpacaWindowsService.Tests
         /// <param name="blistersFolder">AlpacaBlistersOriginalFolder; null leaves the file-transfer check idle.</param>
         public ProgramRun(string blistersFolder = null)
         {
-            var configuration = new DirectoryInfo(Path.GetDirectoryName(new Uri(typeof(ProgramRun).Assembly.CodeBase).LocalPath)).Parent.Name;
             Directory.CreateDirectory(Folder);
-            foreach (var file in Directory.GetFiles(Path.Combine(Root, "src", "bin", configuration, "net48")))
+            foreach (var file in Directory.GetFiles(Path.Combine(Root, "src", "bin", Output.Parent.Name, "net48")))
             {
                 if (Path.GetFileName(file) != "alnovio-cloud-config.xml")
                 {
@@ -118,7 +119,7 @@ namespace DispenseAlpacaWindowsService.Tests
 
         private static string FindRoot()
         {
-            var folder = new DirectoryInfo(Path.GetDirectoryName(new Uri(typeof(ProgramRun).Assembly.CodeBase).LocalPath));
+            var folder = Output;
             while (!File.Exists(Path.Combine(folder.FullName, "DispenseAlpacaWindowsService.slnx")))
             {
                 folder = folder.Parent;
