@@ -39,7 +39,7 @@ namespace DispenseAlpacaWindowsService.Helper
                         Key = fileName,
                         InputStream = fileStream,
                         ContentType = contentType,
-                        CannedACL = S3CannedACL.PublicRead
+                        CannedACL = S3CannedACL.Private
                     };
 
                     client.PutObject(request);

@@ -5,6 +5,7 @@ using System.Threading;
 using Amazon;
 using Amazon.Runtime;
 using Amazon.S3;
+using Amazon.S3.Model;
 using DispenseAlpacaWindowsService.Helper;
 using DispenseAlpacaWindowsService.Models;
 using Ionic.Zip;
@@ -84,9 +85,12 @@ namespace DispenseAlpacaWindowsService.Tests
 
                 var uploaded = s3.ListObjects(bucket, prefix).S3Objects;
                 Assert.Equal(before + 1, uploaded.Count);
+                var key = uploaded.OrderBy(o => o.LastModified).Last().Key;
+                Assert.DoesNotContain(s3.GetACL(new GetACLRequest { BucketName = bucket, Key = key }).AccessControlList.Grants,
+                    grant => grant.Grantee.URI == "http://acs.amazonaws.com/groups/global/AllUsers");
                 using (var zipped = new MemoryStream())
                 {
-                    s3.GetObject(bucket, uploaded.OrderBy(o => o.LastModified).Last().Key).ResponseStream.CopyTo(zipped);
+                    s3.GetObject(bucket, key).ResponseStream.CopyTo(zipped);
                     zipped.Position = 0;
                     Assert.Contains("CymeVanSync.log", ZipFile.Read(zipped).EntryFileNames);
                 }
