@@ -4,7 +4,7 @@ Serves only the calls that TokenProvider and AlnoVioCloudHelper make, with Pytho
 library, from the data folder cloud-data/ beside it:
   POST api/token                  form username, password -> {token, expires_in, token_type}
   GET  sqs/api/pharconfigsqs      pharmacy-config.json
-  POST api/packjobs/alpaca-file   {"ids": [...]} -> zip of the files in packjobs/<id>/
+  POST api/packjobs/alpaca-file   {"ids": [...]} -> zip of the files in packjobs/<id>/, subfolders kept
   POST api/file-transfer/list     FileTransferGetManyRequest -> BaseMultipleResponse
   PUT  api/file-transfer/<name>   form status -> records the status
 Every call but api/token needs a token that api/token gave out, in the Authorization header.
@@ -83,8 +83,9 @@ class Handler(BaseHTTPRequestHandler):
                     folder = os.path.join(args.data, "packjobs", os.path.basename(job_id))
                     if not job_id or not os.path.isdir(folder):
                         return self.reply(404, {"error": f"unknown pack job {job_id}"})
-                    for name in sorted(os.listdir(folder)):
-                        archive.write(os.path.join(folder, name), name)
+                    for base, _, names in sorted(os.walk(folder)):
+                        for name in sorted(names):
+                            archive.write(os.path.join(base, name), os.path.relpath(os.path.join(base, name), folder))
             return self.reply(200, buffer.getvalue(), "application/zip")
         if path == "api/file-transfer/list":
             request = json.loads(self.body())

@@ -245,15 +245,16 @@ namespace DispenseAlpacaWindowsService.Helper
 
                 List<string> errors = new List<string>();
 
-                string[] files = System.IO.Directory.GetFiles(sourceDirectory);
+                string[] files = System.IO.Directory.GetFiles(sourceDirectory, "*", System.IO.SearchOption.AllDirectories);
                 alpacaLogger.Info($"Found {files.Length} files to move from {sourceDirectory}");
 
                 foreach (string file in files)
                 {
                     try
                     {
-                        string fileName = System.IO.Path.GetFileName(file);
+                        string fileName = file.Substring(sourceDirectory.Length).TrimStart(System.IO.Path.DirectorySeparatorChar);
                         string destinationFile = System.IO.Path.Combine(destinationDirectory, fileName);
+                        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(destinationFile));
 
                         if (System.IO.File.Exists(destinationFile))
                         {

@@ -61,8 +61,8 @@ namespace DispenseAlpacaWindowsService.Tests
                 Assert.EndsWith("Is Success: True", outcomes[0].TrimEnd());
                 Assert.EndsWith("Is Success: False", outcomes[1].TrimEnd());
                 Assert.EndsWith("Is Success: True", outcomes[2].TrimEnd());
-                Assert.Equal(new[] { "PJ-1001_blister.csv", "PJ-1002_blister.csv", "PJ-1002_label.txt" },
-                    Directory.GetFiles(exportFolder).Select(Path.GetFileName).OrderBy(name => name));
+                Assert.Equal(new[] { "PJ-1001_blister.csv", "PJ-1002_blister.csv", Path.Combine("labels", "PJ-1002_label.txt") },
+                    Directory.GetFiles(exportFolder, "*", SearchOption.AllDirectories).Select(file => file.Substring(exportFolder.Length + 1)).OrderBy(name => name, System.StringComparer.Ordinal));
             }
         }
 
