@@ -96,23 +96,24 @@ namespace DispenseAlpacaWindowsService.Helper
 
         private static SessionAWSCredentials GetTemporaryCredentials(string accessKeyId, string secretAccessKeyId)
         {
-            AmazonSecurityTokenServiceClient stsClient =
-                           new AmazonSecurityTokenServiceClient(accessKeyId, secretAccessKeyId);
+            using (AmazonSecurityTokenServiceClient stsClient =
+                           new AmazonSecurityTokenServiceClient(accessKeyId, secretAccessKeyId))
+            {
+                GetSessionTokenRequest getSessionTokenRequest = new GetSessionTokenRequest();
+                //Set Duration for 2 hours
+                getSessionTokenRequest.DurationSeconds = 7200; // seconds
 
-            GetSessionTokenRequest getSessionTokenRequest = new GetSessionTokenRequest();
-            //Set Duration for 2 hours
-            getSessionTokenRequest.DurationSeconds = 7200; // seconds
+                GetSessionTokenResponse sessionTokenResponse =
+                              stsClient.GetSessionToken(getSessionTokenRequest);
 
-            GetSessionTokenResponse sessionTokenResponse =
-                          stsClient.GetSessionToken(getSessionTokenRequest);
+                Credentials credentials = sessionTokenResponse.Credentials;
 
-            Credentials credentials = sessionTokenResponse.Credentials;
-
-            SessionAWSCredentials sessionCredentials =
-                new SessionAWSCredentials(credentials.AccessKeyId,
-                                          credentials.SecretAccessKey,
-                                          credentials.SessionToken);
-            return sessionCredentials;
+                SessionAWSCredentials sessionCredentials =
+                    new SessionAWSCredentials(credentials.AccessKeyId,
+                                              credentials.SecretAccessKey,
+                                              credentials.SessionToken);
+                return sessionCredentials;
+            }
         }
 
         private string FindBucketLocation(IAmazonS3 client)
