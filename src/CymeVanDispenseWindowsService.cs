@@ -67,8 +67,8 @@ namespace DispenseAlpacaWindowsService
 
                 //Login and get Auth Token
                 var retryLogin = 9;
-                // The loop allows one initial login plus up to 9 re-logins, for at most 10
-                // attempts.
+                // The loop allows one initial login plus up to 9 re-logins, each a round of up to
+                // 3 attempts and a pause.
                 var currentRetryLoginOrder = 0;
                 var loginController = new LoginController(tokenProvider);
                 logger.Info("Login into cloud server");

@@ -64,8 +64,8 @@ namespace DispenseAlpacaWindowsService.Controller
             var count = 0;
 
             var tokenAndExpiresDateResponseModel = new Token();
-            // Never gives up: the only exit is a token with a non-empty string, so this call can
-            // block the calling thread indefinitely.
+            // Ends with a token that has a non-empty string, or with null once a round of three
+            // attempts has failed and its pause is over.
             while (true)
             {
                 count++;
@@ -90,8 +90,8 @@ namespace DispenseAlpacaWindowsService.Controller
                 catch (Exception exception)
                 {
                     logger.Error(exception.ToString());
-                    // After every third failed attempt the thread sleeps; failures one and two
-                    // retry immediately with no delay.
+                    // After the third failed attempt the thread sleeps and the round ends; failures
+                    // one and two retry immediately with no delay.
                     if (count == 3)
                     {
                         count = 0;
@@ -99,6 +99,7 @@ namespace DispenseAlpacaWindowsService.Controller
                         logger.Error("Please wait after 15 mind the app will automatically log in again!");
                         // 900000 ms is 15 minutes, matching the message logged above.
                         System.Threading.Thread.Sleep(900000);
+                        return null;
                     }
                 }
             }
