@@ -81,7 +81,7 @@ namespace DispenseAlpacaWindowsService.Helper
                     alpacaLogger.Error($"Attempt {attempt + 1}/{maxRetryAttempts}: Download alpaca files failed: {result.Value}");
                     if (attempt < maxRetryAttempts - 1)
                     {
-                        alpacaLogger.Warn($"Download alpaca files failed, retrying {attempt + 2}/{maxRetryAttempts} after {2000}ms");
+                        alpacaLogger.Warn($"Download alpaca files failed, retrying {attempt + 2}/{maxRetryAttempts} after 2000ms");
                         System.Threading.Thread.Sleep(2000);
                     }
                 }
@@ -121,7 +121,7 @@ namespace DispenseAlpacaWindowsService.Helper
                     web.Headers[HttpRequestHeader.ContentType] = "application/json";
 
                     var requestBody = JsonConvert.SerializeObject(new { ids = new List<string> { alpacaJob.Id } });
-                    var url = $"{webApiConfig.URL}/{"api/packjobs/alpaca-file"}";
+                    var url = $"{webApiConfig.URL}/api/packjobs/alpaca-file";
 
                     byte[] responseBytes = web.UploadData(url, "POST", Encoding.UTF8.GetBytes(requestBody));
 
@@ -311,7 +311,7 @@ namespace DispenseAlpacaWindowsService.Helper
                     client.Headers.Add("Authorization", token.token);
                 }
                 client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                var url = $"{webApiConfig.URL}/{"api/file-transfer/list"}";
+                var url = $"{webApiConfig.URL}/api/file-transfer/list";
                 var data = JsonConvert.SerializeObject(
                     new FileTransferGetManyRequest
                     {

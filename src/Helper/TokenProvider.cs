@@ -38,7 +38,7 @@ namespace DispenseAlpacaWindowsService.Helper
             {
                 try
                 {
-                    var url = $"{_webApiConfig.URL}/{"api/token"}";
+                    var url = $"{_webApiConfig.URL}/api/token";
                     var data = $"username={Uri.EscapeDataString(EncryptHelper.DecryptString(_webApiConfig.UserName))}&password={Uri.EscapeDataString(EncryptHelper.DecryptString(_webApiConfig.Password))}";
 
                     using (var client = new WebClient())
