@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Net;
-using WebClient = System.Net.WebClient;
 using System.Net.Security;
 using DispenseAlpacaWindowsService.Models;
 using Newtonsoft.Json;
@@ -178,7 +177,7 @@ namespace DispenseAlpacaWindowsService.Helper
                 }
 
                 string zipDirectory = System.IO.Path.GetDirectoryName(zipPath);
-                string zipNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetFileName(zipPath));
+                string zipNameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(zipPath);
 
                 string extractPath = System.IO.Path.Combine(zipDirectory, zipNameWithoutExtension);
 
@@ -333,7 +332,7 @@ namespace DispenseAlpacaWindowsService.Helper
 
         public void UpdateFileTransferStatus(WebApiConfig webApiConfig, string fileName, FileTransferStatus status)
         {
-            logger.Info($"Updating file transfer {fileName} status {status.ToString()}");
+            logger.Info($"Updating file transfer {fileName} status {status}");
             var url = $"{webApiConfig.URL}/api/file-transfer/{fileName}";
             using (var client = new WebClient())
             {
