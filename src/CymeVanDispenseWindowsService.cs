@@ -253,21 +253,21 @@ namespace DispenseAlpacaWindowsService
         /// </summary>
         public void UploadLogFileToAWSS3()
         {
-            string oldZipName = "cymeVanSync_" + DateTime.Now.ToString("ddMMyyyyTHHmmss") + ".zip";
+            string zipFileName = "cymeVanSync_" + DateTime.Now.ToString("ddMMyyyyTHHmmss") + ".zip";
             var path = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
-            string zipName = System.IO.Path.Combine(path, oldZipName);
+            string zipFilePath = System.IO.Path.Combine(path, zipFileName);
             using (ZipFile zip = new ZipFile())
             {
                 zip.AddDirectory(path + "/logs/");
-                zip.Save(zipName);
+                zip.Save(zipFilePath);
             }
             // The stream is disposed before the delete below, so the file is no longer held open.
-            using (var stream = System.IO.File.OpenRead(zipName))
+            using (var stream = System.IO.File.OpenRead(zipFilePath))
             {
-                s3Helper.UploadReportToS3(stream, oldZipName, "zip");
+                s3Helper.UploadReportToS3(stream, zipFileName, "zip");
             }
 
-            System.IO.File.Delete(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), oldZipName));
+            System.IO.File.Delete(zipFilePath);
         }
 
         /// <summary>
