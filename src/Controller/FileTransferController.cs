@@ -36,11 +36,11 @@ namespace DispenseAlpacaWindowsService.Controller
         public void CheckAlpacaFile()
         {
             // Files are looked up in this folder, not the export folder the downloads write to.
-            var alpacaFileArchiveFolder = _configurationManager.AlpacaBlistersOriginalFolder;
+            var alpacaBlistersOriginalFolder = _configurationManager.AlpacaBlistersOriginalFolder;
 
             // Without a folder every file would be judged missing and reported as failed, so the
             // check is skipped entirely.
-            if (string.IsNullOrEmpty(alpacaFileArchiveFolder))
+            if (string.IsNullOrEmpty(alpacaBlistersOriginalFolder))
             {
                 logger.Error("The Alpaca export folder was not configured");
                 return;
@@ -56,7 +56,7 @@ namespace DispenseAlpacaWindowsService.Controller
 
                 // The cloud file name is expected without extension; "job1" is looked for as
                 // "job1.csv".
-                var existFilePath = Path.Combine(alpacaFileArchiveFolder, fileName + ".csv");
+                var existFilePath = Path.Combine(alpacaBlistersOriginalFolder, fileName + ".csv");
 
                 if (File.Exists(existFilePath))
                 {
